@@ -41,6 +41,23 @@ public class LevelSelectScreen : MonoBehaviour
     /// </summary>
     public static int[] AmbulanceLevel, BusLevel, CarsLevel, TrailersLevel, TrucksLevel, BusPrecision, CarsPrecision, TrailersPrecision, TrucksPrecision;
 
+    /// <summary>
+    /// Each normal level 1-100 stands in one of the five sets and each precision level 1-30 in one
+    /// of the four; the truck levels are the ones StartLevel loads cargo for.
+    /// </summary>
+    static LevelSelectScreen()
+    {
+        AmbulanceLevel = new int[] { 5, 12, 20, 26, 33, 41, 48, 57, 64, 72, 78, 87, 97 };
+        BusLevel = new int[] { 4, 11, 16, 24, 30, 37, 45, 52, 59, 67, 74, 82, 88, 93, 99 };
+        CarsLevel = new int[] { 1, 2, 7, 13, 17, 21, 25, 27, 29, 32, 34, 36, 38, 42, 43, 46, 49, 51, 53, 56, 58, 60, 62, 65, 68, 69, 73, 76, 77, 81, 83, 84, 89, 91, 92, 94, 98, 100 };
+        TrailersLevel = new int[] { 9, 15, 23, 31, 40, 47, 54, 63, 71, 79, 86, 96 };
+        TrucksLevel = new int[] { 3, 6, 8, 10, 14, 18, 19, 22, 28, 35, 39, 44, 50, 55, 61, 66, 70, 75, 80, 85, 90, 95 };
+        BusPrecision = new int[] { 3, 9, 14, 20, 26, 29 };
+        CarsPrecision = new int[] { 1, 2, 5, 8, 11, 13, 16, 19, 22, 25, 28 };
+        TrailersPrecision = new int[] { 6, 7, 12, 15, 18, 21, 24, 30 };
+        TrucksPrecision = new int[] { 4, 10, 17, 23, 27 };
+    }
+
     private bool IsCoinUnlockable, IsBackPressed;
     public static bool IsLevelSelectDone, NotEnoughStars, ShowFuelEmpty, IsPlayingLockedLevel, FuelIsEmpty, CanUnlockLevelWithCoin, IsFromTitleScreen;
 
