@@ -233,9 +233,16 @@ public class LevelSelectScreen : MonoBehaviour
     void UpdateFuelTimer()
     {
         // Below a full tank of 20, shows the seconds value plus 300 as minutes and seconds, e.g.
-        // 25 gives 325 s, "5:25 min".
+        // -35 gives 265 s, "4:25 min". The value counts down a second a call; at -300 one fuel
+        // unit comes back and the next 300 s start.
         if (GameConstants.CurrentFuelLevel < 20)
         {
+            if (--GameConstants.TimeTillNextFuelFill <= -300)
+            {
+                GameConstants.TimeTillNextFuelFill = 0;
+                GameConstants.CurrentFuelLevel++;
+                UpdateFuelMeter();
+            }
 
             FuelTimer.text = string.Format("{0:0}:{1:00} min", 0 + Mathf.Floor((GameConstants.TimeTillNextFuelFill + 300) / 60), (GameConstants.TimeTillNextFuelFill + 300) % 60);
         }
@@ -463,10 +470,15 @@ public class LevelSelectScreen : MonoBehaviour
                 Store.PreviousScreen = SceneManager.GetActiveScene().name;
                 StartCoroutine("LoadThisScene", "Garage");
                 break;
-            // These three actions do nothing here.
+            // Each rewarded video sends its reward message back to this screen once watched.
             case "ShowVideoAd":
+                AdMobAds.AdMobRef.ShowRewardedVideo(gameObject, "AfterShowVideoAd");
+                break;
             case "WatchVideoForLevelUnlock":
+                AdMobAds.AdMobRef.ShowRewardedVideo(gameObject, "AfterVideoForLevelUnlock");
+                break;
             case "WatchVideoToUnlockLevel":
+                AdMobAds.AdMobRef.ShowRewardedVideo(gameObject, "AfterWatchVideoUnlockLevel");
                 break;
             case "UnlockPrecision":
                 UnlockPrecisionPopUp.SetActive(true);
@@ -502,7 +514,7 @@ public class LevelSelectScreen : MonoBehaviour
     {
         NotEnoughStarsPopup.SetActive(false);
         IsPlayingLockedLevel = true;
-        StartCoroutine("OpenThisLevel", LockedLevelClicked.name.Substring(6));
+        StartCoroutine("OpenThisLevel", LockedLevelClicked.name.Substring(SplashScreen.isNormalLevel ? 6 : 10));
     }//end of AfterVideoForLevelUnlock()
 
     void ShowFuelPopup()
