@@ -213,7 +213,7 @@ public class CameraTouchOrbit : MonoBehaviour {
 				                                             .Ease(EaseType.Linear));
 					GameConstants.IsNightUnlocked = true;
 					
-					if (GameConstants.IsSnowUnlocked)
+					if (GameConstants.IsSoundEnabled)
 						AudSrc.PlayOneShot (AudClips[1]);
 				}
 			}
@@ -230,7 +230,7 @@ public class CameraTouchOrbit : MonoBehaviour {
 				             .Ease(EaseType.Linear));
 					GameConstants.IsSnowUnlocked = true;
 					
-					if (GameConstants.IsSnowUnlocked)
+					if (GameConstants.IsSoundEnabled)
 						AudSrc.PlayOneShot (AudClips[1]);
 				}
 			}
@@ -247,7 +247,7 @@ public class CameraTouchOrbit : MonoBehaviour {
 				             .Delay(1f)
 				             .Ease(EaseType.Linear));
 					GameConstants.IsRainUnlocked = true;
-					if (GameConstants.IsSnowUnlocked)
+					if (GameConstants.IsSoundEnabled)
 						AudSrc.PlayOneShot (AudClips[1]);
 				}
 				SeasonLocks[5].SetActive(false);
