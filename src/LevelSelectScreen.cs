@@ -205,7 +205,8 @@ public class LevelSelectScreen : MonoBehaviour
         LocalizedTexts[9].text = LanguageManager.Instance.GetTextValue("FuelMeter");
         LocalizedTexts[10].text = LanguageManager.Instance.GetTextValue("LevelSelect");
 
-        if (!GameConstants.IsAppInstalled)
+        // The panel stays hidden for good once its app was installed from it.
+        if (GameConstants.IsAppInstalled)
         {
             CCTCrossPromotion.SetActive(false);
         }
