@@ -260,17 +260,11 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => state.invokes.Add(new Invocation { method = methodName, at = Engine.now + time, repeat = repeatRate });
         public void CancelInvoke(string methodName) => state.invokes.RemoveAll(i => i.method == methodName);
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            Engine.Call(this, methodName, value != null, value, true);
-            return null;
-        }
+        public void StartCoroutine(string methodName) => StartCoroutine(methodName, null);
+        public void StartCoroutine(string methodName, object value) => Engine.Call(this, methodName, value != null, value);
 
         public static void print(object message) => Debug.Log(message);
     }
-
-    public sealed class Coroutine { }
 
     internal sealed class ScriptState
     {
@@ -437,7 +431,7 @@ namespace UnityEngine
                 if (!mb.state.started && mb.state.live)
                 {
                     mb.state.started = true;
-                    Call(mb, "Start", false, null, true);
+                    Call(mb, "Start", false, null);
                 }
             }
             Each("FixedUpdate");
@@ -452,7 +446,7 @@ namespace UnityEngine
                         mb.state.invokes.Remove(inv);
                     else
                         inv.at += inv.repeat;
-                    Call(mb, inv.method, false, null, true);
+                    Call(mb, inv.method, false, null);
                 }
             }
             Resume(false);
@@ -471,7 +465,7 @@ namespace UnityEngine
                     c.destroyed = true;
                     c.owner.components.Remove(c);
                     if (c is MonoBehaviour mb && mb.state.live)
-                        Call(mb, "OnDisable", false, null, false);
+                        Call(mb, "OnDisable", false, null);
                 }
             }
             destroyQueue.Clear();
@@ -492,7 +486,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live())
             {
                 if (mb.state.live && !mb.destroyed)
-                    Call(mb, message, false, null, true);
+                    Call(mb, message, false, null);
             }
         }
 
@@ -560,7 +554,7 @@ namespace UnityEngine
                 .Where(m => m != null && m.GetParameters().Length == 1).Select(m => m.GetParameters()[0].ParameterType).FirstOrDefault();
 
         /// <summary>Calls a script's method by name; one that returns IEnumerator runs as a coroutine.</summary>
-        internal static bool Call(MonoBehaviour mb, string name, bool hasArgument, object argument, bool asCoroutine)
+        internal static bool Call(MonoBehaviour mb, string name, bool hasArgument, object argument)
         {
             MethodInfo m = Method(mb.GetType(), name, hasArgument);
             if (m == null)
@@ -575,7 +569,7 @@ namespace UnityEngine
                 Fail(e);
                 return true;
             }
-            if (result is IEnumerator body && asCoroutine)
+            if (result is IEnumerator body)
             {
                 if (!mb.gameObject.activeInHierarchy)
                     Console.Error.WriteLine("Coroutine " + name + " couldn't be started: " + mb.name + " is inactive");
@@ -595,7 +589,7 @@ namespace UnityEngine
                 return;
             bool received = false;
             foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList())
-                received |= Call(mb, message, hasArgument, argument, true);
+                received |= Call(mb, message, hasArgument, argument);
             if (!received && !message.StartsWith("OnTrigger"))
                 Console.Error.WriteLine("SendMessage " + message + " has no receiver on " + go.name);
         }
@@ -610,18 +604,18 @@ namespace UnityEngine
                 if (active && !mb.state.awoken)
                 {
                     mb.state.awoken = true;
-                    Call(mb, "Awake", false, null, true);
+                    Call(mb, "Awake", false, null);
                 }
-                bool live = active && mb.enabled && !mb.destroyed && go.activeInHierarchy;
+                bool live = active && mb.enabled && !mb.destroyed;
                 if (live && !mb.state.live)
                 {
                     mb.state.live = true;
-                    Call(mb, "OnEnable", false, null, true);
+                    Call(mb, "OnEnable", false, null);
                 }
                 else if (!live && mb.state.live)
                 {
                     mb.state.live = false;
-                    Call(mb, "OnDisable", false, null, true);
+                    Call(mb, "OnDisable", false, null);
                 }
                 if (!go.activeInHierarchy)
                     mb.state.routines.Clear();
