@@ -42,32 +42,18 @@ public static class GameConstants
 
 	public static float GameBestHighSpeed { get { return PlayerPrefs.GetFloat("GameBestHighSpeed", 0f); } set { PlayerPrefs.SetFloat("GameBestHighSpeed", value); } }
 
-	// Stars earned across normal levels 1-100.
-	public static int GameTotalStars
-	{
-		get
-		{
-			int total = 0;
-			for (int level = 1; level <= 100; level++)
-			{
-				total += GetLevelStars(level);
-			}
-			return total;
-		}
-	}
+	// Stars earned across normal levels 1-100, and across precision levels 1-30.
+	public static int GameTotalStars { get { return SumOfLevels(GetLevelStars, 100); } }
+	public static int GameTotalStarsPrecision { get { return SumOfLevels(GetLevelStarsPrecision, 30); } }
 
-	// Stars earned across precision levels 1-30.
-	public static int GameTotalStarsPrecision
+	static int SumOfLevels(System.Func<int, int> starsOf, int levels)
 	{
-		get
+		int total = 0;
+		for (int level = 1; level <= levels; level++)
 		{
-			int total = 0;
-			for (int level = 1; level <= 30; level++)
-			{
-				total += GetLevelStarsPrecision(level);
-			}
-			return total;
+			total += starsOf(level);
 		}
+		return total;
 	}
 
 	public static void SetPurchaseStatus(string vehicle, bool status) { SetBool("PurchaseStatus" + vehicle, status); }
