@@ -347,6 +347,7 @@ public class LevelSelectScreen : MonoBehaviour
             }
             else
             {
+                IsBackPressed = true;
                 StartCoroutine("LoadThisScene", "2_TitleScreen");
             }
         }

@@ -175,6 +175,7 @@ public class LevelSelectTests : GameTest
         Assert.False(Shown("NoFuelPopup"));
         Do("key Escape", "wait 1");
         Assert.Equal("3_LevelSelectScreen", Scene);
+        Assert.DoesNotContain("banner", Printed("key Escape"));
         Do("wait 5");
         Assert.Equal("2_TitleScreen", Scene);
     }
