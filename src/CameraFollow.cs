@@ -481,7 +481,7 @@ public class CameraFollow : MonoBehaviour
         {
             // Forward speed is shown times 3 and reverse speed only negated, padded to three
             // digits. A speed of 12 shows "036" and -4 shows "004".
-            SpeedometerTxt.text = (Vehicle.speed > 0 ? (Vehicle.speed * 3) : (Vehicle.speed * -1)).ToString("000");
+            SpeedometerTxt.text = (Vehicle.speed >= 0 ? (Vehicle.speed * 3) : (Vehicle.speed * -1)).ToString("000");
 
             if (CurrentSeason != null)
                 CurrentSeason.transform.position = new Vector3(target.position.x, 15, target.position.z);

@@ -58,8 +58,9 @@ public class ParkingSpot : MonoBehaviour
         if (coll.gameObject.CompareTag("ParkingPoints"))
         {
             ParkingPoints -= 1;
-            // Losing any one point clears both the countdown flag and the parked state.
+            // Losing any one point clears the countdown flag and the parked state and restarts the countdown.
             isPlayerColliding = false;
+            timerCountDown = 2f;
             IsParked = false;
             tk2dCamera.Instance.SendMessage("BlinkParkText", false);
         }

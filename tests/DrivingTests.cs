@@ -76,6 +76,7 @@ public class DrivingTests : GameTest
         Assert.Equal("Best : 00.0 sec", Text("BestHighSpeedText"));
         Assert.Matches(@"^01\.0 sec$", Text("HighSpeedText"));
         Do(Car + "0", "wait 0.01");
+        Assert.Equal("000", Text("SpeedometerTxt"));
         Assert.Equal(1.0f, GameConstants.GameBestHighSpeed, 1);
         Assert.Equal("Best : 01.0 sec", Text("BestHighSpeedText"));
         Assert.True(Shown("TopSpeedShine"));
@@ -205,7 +206,9 @@ public class DrivingTests : GameTest
         Do(ToCockpit);
         Assert.True(Shown("CockpitImage"));
         Points("enter", 4);
-        Do("wait 2.1");
+        Do("wait 1.5", "exit \"Parking Spot\" ParkingPoint4", "enter \"Parking Spot\" ParkingPoint4", "wait 0.6");
+        Assert.False(ParkingSpot.IsParked);
+        Do("wait 1.5");
         Assert.True(ParkingSpot.IsParked && HUD.ParkingComplete);
         Assert.False(Shown("CockpitImage"));
         Vector3 cam = CamAt;
