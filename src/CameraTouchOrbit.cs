@@ -739,8 +739,8 @@ public class CameraTouchOrbit : MonoBehaviour {
 			if (GameConstants.LastSeasonSelected == "Rain" && GameConstants.GameTotalStars < 12){
 				SeasonLockPopupText.text = string.Format(LanguageManager.Instance.GetTextValue("CollectToUnlockRaIn"), "12", LanguageManager.Instance.GetTextValue("Rain"));
 				SeasonLockPopup.SetActive (true);
-			}else if (GameConstants.LastSeasonSelected == "Snow" && GameConstants.GameTotalStars < 45){
-				SeasonLockPopupText.text = string.Format(LanguageManager.Instance.GetTextValue("CollectToUnlockRaIn"), "45", LanguageManager.Instance.GetTextValue("Snow"));
+			}else if (GameConstants.LastSeasonSelected == "Snow" && GameConstants.GameTotalStars < 50){
+				SeasonLockPopupText.text = string.Format(LanguageManager.Instance.GetTextValue("CollectToUnlockRaIn"), "50", LanguageManager.Instance.GetTextValue("Snow"));
 				SeasonLockPopup.SetActive (true);
 			}else if (GameConstants.LastSeasonSelected == "Night" && GameConstants.GameTotalStars < 100){
 				SeasonLockPopupText.text = string.Format(LanguageManager.Instance.GetTextValue("CollectToUnlockRaIn"), "100", LanguageManager.Instance.GetTextValue("Night"));
@@ -955,6 +955,11 @@ public class CameraTouchOrbit : MonoBehaviour {
 			Destroy (vehicle);
 		}
 		
+		if (GameConstants.RemainingInvinciblePowerUps > 0)
+			ShowPowerUpDuringGameplay ("LT_Invincibility");
+		if (GameConstants.RemainingFreezePowerUps > 0)
+			ShowPowerUpDuringGameplay ("LT_Freeze");
+
 		// Removing this component stops LateUpdate from moving the camera, leaving CF, enabled
 		// above, in charge.
 		Destroy (gameObject.GetComponent<CameraTouchOrbit>());
@@ -994,6 +999,7 @@ public class CameraTouchOrbit : MonoBehaviour {
 			
 			SeasonName.text = LanguageManager.Instance.GetTextValue("Mode") + " " + LanguageManager.Instance.GetTextValue("Day");
 			SeasonRewardText.text = "No reward";
+			SeasonLockInfo.text = " ";
 			SeasonIndicator.localPosition = new Vector3 (-0.774f, -0.077f, -0.1f);
 			
 			LoadedSeasons[0].SetActive (false);

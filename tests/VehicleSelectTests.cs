@@ -145,7 +145,7 @@ public class VehicleSelectTests : GameTest
     [InlineData("Rain", 4, 147, 154, 176, true)]
     public void ChoosingASeasonChangesLightingCityLookAndLabels(string season, int look, byte r, byte g, byte b, bool fog)
     {
-        Open("Cars", () => { Stars(100); GameConstants.LastSeasonSelected = season == "Day" ? "Night" : "Day"; });
+        Open("Cars", () => { Stars(season == "Day" ? 0 : 100); GameConstants.LastSeasonSelected = season == "Day" ? "Night" : "Day"; });
 
         Do(S + "ChangeSeason " + season, "wait 0.5");
 
@@ -157,6 +157,7 @@ public class VehicleSelectTests : GameTest
         Assert.Equal(season == "Rain", Shown("Rain(Clone)"));
         Assert.Equal(season == "Snow", Shown("Snow(Clone)"));
         Assert.Equal("Mode " + season, Text("SeasonName"));
+        Assert.Equal(" ", Text("SeasonLockInfo"));
     }
 
     [Fact]
@@ -228,16 +229,15 @@ public class VehicleSelectTests : GameTest
     }
 
     [Fact]
-    public void PowerUpButtonSlidesInOverOneSecond()
+    public void PowerUpButtonsWithSomeLeftSlideInAfterDrive()
     {
-        Open("Cars");
+        Open("Cars", () => { GameConstants.IsFuelTutorialShown = true; GameConstants.RemainingFreezePowerUps = 0; });
         float X(string name) => Obj(name).transform.localPosition.x;
-        float x = X("LT_Freeze");
+        float invincibility = X("LT_Invincibility"), freeze = X("LT_Freeze");
 
-        Do(S + "ShowPowerUpDuringGameplay LT_Freeze", "wait 0.5");
-        Assert.Equal(x - 0.5f, X("LT_Freeze"), 2);
-        Do("wait 0.6");
-        Assert.Equal(x - 1, X("LT_Freeze"), 3);
+        Do(B + "GoPark", "wait 1.8");
+        Assert.Equal(invincibility - 1, X("LT_Invincibility"), 3);
+        Assert.Equal(freeze, X("LT_Freeze"));
     }
 
     [Fact]
@@ -257,8 +257,7 @@ public class VehicleSelectTests : GameTest
     [Theory]
     [InlineData("Rain", 11, true, true)]
     [InlineData("Rain", 12, false, false)]
-    [InlineData("Snow", 44, true, true)]
-    [InlineData("Snow", 49, false, true)]
+    [InlineData("Snow", 49, true, true)]
     [InlineData("Snow", 50, false, false)]
     [InlineData("Night", 99, true, true)]
     [InlineData("Night", 100, false, false)]
@@ -276,7 +275,7 @@ public class VehicleSelectTests : GameTest
         Assert.Equal(popup, Shown("SeasonLockPopup"));
         Assert.Equal(popup ? 20 : 19, GameConstants.CurrentFuelLevel);
         if (popup)
-            Assert.Equal($"Collect {(season == "Rain" ? 12 : season == "Snow" ? 45 : 100)} stars to unlock {season} mode", Text("SeasonLockPopupText"));
+            Assert.Equal($"Collect {(season == "Rain" ? 12 : season == "Snow" ? 50 : 100)} stars to unlock {season} mode", Text("SeasonLockPopupText"));
     }
 
     [Fact]
