@@ -1,7 +1,8 @@
 using UnityEngine;
 
-public class Checkpoints : MonoBehaviour
-{
-	// An ambulance level's checkpoints, in the order they are collected.
+/// <summary>
+/// An ambulance level's checkpoints, in the order they are collected.
+/// </summary>
+public class Checkpoints : MonoBehaviour {
 	public GameObject[] CheckpointObjects;
 }

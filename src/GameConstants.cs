@@ -3,8 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The game's saved state. Every member is kept in PlayerPrefs under its own name; bools are stored as 0/1.
 /// </summary>
-public static class GameConstants
-{
+public static class GameConstants {
 	static bool GetBool(string key) { return PlayerPrefs.GetInt(key, 0) == 1; }
 	static void SetBool(string key, bool value) { PlayerPrefs.SetInt(key, value ? 1 : 0); }
 
@@ -46,11 +45,9 @@ public static class GameConstants
 	public static int GameTotalStars { get { return SumOfLevels(GetLevelStars, 100); } }
 	public static int GameTotalStarsPrecision { get { return SumOfLevels(GetLevelStarsPrecision, 30); } }
 
-	static int SumOfLevels(System.Func<int, int> starsOf, int levels)
-	{
+	static int SumOfLevels(System.Func<int, int> starsOf, int levels) {
 		int total = 0;
-		for (int level = 1; level <= levels; level++)
-		{
+		for (int level = 1; level <= levels; level++) {
 			total += starsOf(level);
 		}
 		return total;
@@ -63,10 +60,8 @@ public static class GameConstants
 	public static int GetVehiclePrice(string vehicle) { return PlayerPrefs.GetInt("VehiclePrice" + vehicle, 0); }
 
 	// req[i] is the star requirement of row i; row 0 is levels 1-3, row r is levels 3r+1 to 3r+3.
-	public static void SetLevelRowStarsReq(int[] req)
-	{
-		for (int i = 0; i < req.Length; i++)
-		{
+	public static void SetLevelRowStarsReq(int[] req) {
+		for (int i = 0; i < req.Length; i++) {
 			PlayerPrefs.SetInt("LevelRowStarsReq" + i, req[i]);
 		}
 	}
