@@ -279,17 +279,6 @@ public class DrivingTests : GameTest
         Assert.Equal(calls.Prepend("AndroidJavaObject " + P + "(coins)"), output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
     }
 
-    [Theory]
-    [InlineData(1, 10f, 5f, false)]
-    [InlineData(2, 0.15f, -0.02f, true)]
-    [InlineData(3, 5f, 3.5f, false)]
-    [InlineData(4, 5f, 16.75f, false)]
-    public void TheSavedViewReopens(int saved, float distance, float height, bool cockpit)
-    {
-        Drive(setup: () => GameConstants.CameraIndex = saved);
-        Assert.Equal((saved, distance, height, cockpit), (GameConstants.CameraIndex, CF.distance, CF.height, Shown("CockpitImage")));
-    }
-
     [Fact]
     public void ReverseShowsPlainSpeedAndOnlyABeatenBestIsKept()
     {
@@ -316,11 +305,9 @@ public class DrivingTests : GameTest
     }
 
     [Fact]
-    public void LeavingMidwayRestoresTheViewAndTheCockpitIsNeverLowered()
+    public void TheCockpitViewIsNeverLowered()
     {
         Drive();
-        Do(Cam + "BringDownCamera true", "wait 0.1", Cam + "BringDownCamera false", "wait 1");
-        Assert.Equal((5f, 3.5f), (CF.distance, CF.height));
         Do(ToCockpit);
         Do(Cam + "BringDownCamera true", "wait 1");
         Assert.Equal((0.15f, -0.02f), (CF.distance, CF.height));

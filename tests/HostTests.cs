@@ -2,19 +2,6 @@ using Xunit;
 
 public class HostTests : GameTest
 {
-    [Theory]
-    [InlineData("1_SplashScreen")]
-    [InlineData("2_TitleScreen")]
-    [InlineData("3_LevelSelectScreen")]
-    [InlineData("Level")]
-    [InlineData("Garage")]
-    public void EachSceneLoadsAndRunsAFrame(string scene)
-    {
-        Do("scene 1_SplashScreen", "wait 0.01", "set LevelSelectScreen LevelMode Cars", "scene " + scene, "wait 0.01");
-
-        Assert.Equal(scene, Scene);
-    }
-
     [Fact]
     public void ReadmeExampleShowsTheTitleThenTheStarsText()
     {

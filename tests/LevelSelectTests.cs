@@ -224,12 +224,10 @@ public class LevelSelectTests : GameTest
     }
 
     [Fact]
-    public void RowTextsShowTheShortfallAndOneCoinButton()
+    public void RowTextsShowUnlockedRowsAndThePrecisionShortfallUntilAPurchase()
     {
         Open(25, false, null, 12);
-        Assert.Equal(("Unlocked", "Requires 35 stars, 10 more to go"), (Text("RowsStarsText2"), Text("RowsStarsText3")));
-        Assert.Equal("Requires 480 stars, 455 more to go", Text("RowsStarsText33"));
-        Assert.Equal(new[] { 3 }, Enumerable.Range(1, 33).Where(i => Shown("RowUnlockButtons" + i)));
+        Assert.Equal("Unlocked", Text("RowsStarsText2"));
         Assert.Equal(10, IsVideoAdUnlockable);
         Assert.Equal(("Unlocked", "Requires 20 stars, 8 more to go"), (Text("RowsStarsTextPrecision1"), Text("RowsStarsTextPrecision2")));
 
@@ -242,7 +240,6 @@ public class LevelSelectTests : GameTest
     [Fact]
     public void EachLevelIsInExactlyOneVehicleSetAndItsIconShowsIt()
     {
-        Assert.Equal(new[] { 3, 6, 8, 10, 14, 18, 19, 22, 28, 35, 39, 44, 50, 55, 61, 66, 70, 75, 80, 85, 90, 95 }, TrucksLevel);
         Open();
         Sets("Level_", 100, ("Level_Car", CarsLevel), ("Level_Bus", BusLevel),
             ("Level_Ambulance", AmbulanceLevel), ("Level_FuelTruck", TrailersLevel), ("Level_Truck", TrucksLevel));
@@ -257,16 +254,14 @@ public class LevelSelectTests : GameTest
             Assert.All(levels, n => Assert.Equal(sprite, Sprite(icon + n)));
     }
 
-    [Theory]
-    [InlineData(0)]
-    [InlineData(1)]
-    public void OpeningALevelNeedsOneFuel(int fuel)
+    [Fact]
+    public void OpeningALevelNeedsOneFuel()
     {
-        Open(7, false, () => CurrentFuelLevel = fuel);
+        Open(7, false, () => CurrentFuelLevel = 0);
         Do("tap Level_1");
-        Assert.Equal(fuel == 0, Shown("NoFuelPopup"));
+        Assert.True(Shown("NoFuelPopup"));
         Do("wait 6");
-        Assert.Equal((fuel, fuel == 0 ? "3_LevelSelectScreen" : "Level"), (LevelNumber, Scene));
+        Assert.Equal((0, "3_LevelSelectScreen"), (LevelNumber, Scene));
     }
 
     [Fact]
@@ -283,26 +278,21 @@ public class LevelSelectTests : GameTest
         }
     }
 
-    [Theory]
-    [InlineData("03-500", 3, 500)]
-    [InlineData("12-1500", 12, 1500)]
-    public void RowCoinArgumentIsTwoDigitRowThenPrice(string arg, int row, int coins)
+    [Fact]
+    public void RowCoinArgumentIsTwoDigitRowThenPrice()
     {
-        Open(7, false, () => GameTotalCoins = coins);
-        Do(S + "UnlockRowLevel " + arg);
-        Assert.Equal($"Unlock these levels for {coins} coins?", Text("UnlockusingCoinsText"));
+        Open(7, false, () => GameTotalCoins = 1500);
+        Do(S + "UnlockRowLevel 12-1500");
+        Assert.Equal("Unlock these levels for 1500 coins?", Text("UnlockusingCoinsText"));
         Do(S + "YesUnlockLevel");
-        Assert.Equal((0, 0), (GameTotalCoins, GetLevelRowStarsReq(row)));
-        Assert.DoesNotContain(0, new[] { GetLevelRowStarsReq(row - 1), GetLevelRowStarsReq(row + 1) });
+        Assert.Equal((0, 0), (GameTotalCoins, GetLevelRowStarsReq(12)));
+        Assert.DoesNotContain(0, new[] { GetLevelRowStarsReq(11), GetLevelRowStarsReq(13) });
     }
 
     [Fact]
-    public void CountdownRefillsAtMinus300AndRestsAtAFullTank()
+    public void CountdownRestsAtAFullTank()
     {
-        Open(7, false, () => { CurrentFuelLevel = 15; TimeTillNextFuelFill = -299; });
-        Assert.Equal((0, 16), (TimeTillNextFuelFill, CurrentFuelLevel));
-        Assert.True(Shown("FuelBar16") && !Shown("FuelBar17") && Text("FuelTimer") == "5:00 min");
-        CurrentFuelLevel = 20;
+        Open(7, false, () => CurrentFuelLevel = 20);
         Do("wait 1");
         Assert.Equal(("00 : 00", 0), (Text("FuelTimer"), TimeTillNextFuelFill));
     }

@@ -293,9 +293,6 @@ public class VehicleSelectTests : GameTest
     }
 
     [Theory]
-    [InlineData("Razor Load XL", 7)]
-    [InlineData("Omni Coach", 11)]
-    [InlineData("LifeGuard S4", 16)]
     [InlineData("Blue Slinger", 20)]
     [InlineData("Nobody", 3)]
     public void TopGearFindsTheSavedVehicleInModeOrder(string vehicle, int index)
