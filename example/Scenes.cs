@@ -75,9 +75,11 @@ public static class Scenes
             Icon<LevelIcons>("Level_" + n, normalTab, n, check);
         for (int n = 1; n <= 30; n++)
             Icon<LevelIconsPrecision>("Precision_" + n, precisionTab, n, check);
-        foreach (string name in new[] { "Level_intro", "Level_garage" })
+        // Each tab's own intro and garage icons, right of the level columns and clear of the other
+        // tab's icons after either slide (the tabs lie 551 pixels apart before it and 712 after).
+        foreach (string name in new[] { "Level_intro", "Level_garage", "Precision_intro", "Precision_garage" })
         {
-            GameObject button = Make(name, normalTab.transform, OnTab(name == "Level_intro" ? 1000 : 1150, 650));
+            GameObject button = Make(name, (name.StartsWith("Level") ? normalTab : precisionTab).transform, OnTab(name.EndsWith("intro") ? 1100 : 1200, 650));
             button.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.1f);
             button.tag = "LevelIcon";
         }

@@ -115,6 +115,8 @@ public class LevelSelectTests : GameTest
         Assert.Equal("2_TitleScreen", Scene);
         Do(Select, "wait 0.1", "tap Level_garage", "wait 6");
         Assert.Equal("Garage", Scene);
+        Do(Select, "wait 0.3", "send NormalLevelCheck LoadThisTab PrecisionSelect", "wait 0.3", "tap Precision_3");
+        Assert.Equal(3, LevelNumber);
     }
 
     [Fact]
