@@ -173,7 +173,8 @@ namespace Holoville.HOTween
         internal PropTween(object target, PropSpec spec)
         {
             this.target = target;
-            relative = spec.relative;
+            // A plugin's value is its own end value: the relative flag is ignored with a plugin.
+            relative = spec.relative && !(spec.value is ABSTweenPlugin);
             for (Type t = target.GetType(); t != null && prop == null && field == null; t = t.BaseType)
             {
                 const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly;

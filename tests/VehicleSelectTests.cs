@@ -174,6 +174,7 @@ public class VehicleSelectTests : GameTest
         Do("scene Level", "wait 0.3", B + "GoPark", "wait 0.6");
         Assert.Equal(18, GameConstants.CurrentFuelLevel);
         Assert.Equal(-0.15f, Obj("FuelBar19").transform.localPosition.y, 3);
+        Assert.Equal(0, Get<tk2dSprite>("FuelBar19").color.a);
         Assert.False(CF.enabled);
         Do("wait 0.1");
         Assert.True(CF.enabled);
