@@ -1,5 +1,5 @@
 // Stand-in for SmartLocalization: the texts of a language are read from Resources/Localization/<code>.txt
-// (key=value lines) beside the program.
+// (key=value lines) beside the program; it starts in en-US until ChangeLanguage is called.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +13,8 @@ namespace SmartLocalization
         Dictionary<string, string> texts = new Dictionary<string, string>();
 
         public static LanguageManager Instance => instance ?? (instance = new LanguageManager());
+
+        LanguageManager() { ChangeLanguage("en-US"); }
 
         /// <summary>A language with no file is refused and the current one stays.</summary>
         public void ChangeLanguage(string languageCode)

@@ -11,11 +11,10 @@ public class VehicleSelectTests : GameTest
 
     static void Are(bool shown, params string[] names) => Assert.All(names, name => Assert.Equal(shown, Shown(name)));
 
-    // Splash defaults, the level select's language, the test's data, then the "Level" scene.
+    // Splash defaults, the test's data, then the "Level" scene.
     static CameraTouchOrbit Open(string mode, Action setUp = null, int level = 1)
     {
         Do("scene 1_SplashScreen", "wait 0.01");
-        SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
         setUp?.Invoke();
         LevelSelectScreen.LevelMode = mode;
         LevelSelectScreen.LevelNumber = level;
@@ -77,6 +76,8 @@ public class VehicleSelectTests : GameTest
     [Fact]
     public void TopGearSpawnsAtOneOfFivePosesWithEveryVehicle()
     {
+        // A fresh launch straight from the title screen: no level select has chosen a language.
+        typeof(SmartLocalization.LanguageManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         var orbit = Open("TopGear", null, 0);
 
         Vector3 p = Pos("Mini Zeal");
@@ -85,6 +86,7 @@ public class VehicleSelectTests : GameTest
         Assert.Equal(21, orbit.CurrentVehicleCollections.Count);
         Assert.False(Shown("SeasonInfo"));
         Assert.Equal("Btn_Drive", Get<tk2dSprite>("DN_Drive").CurrentSprite.name);
+        Assert.Equal("Top speed  90 mph", Text("DN_TopSpeed"));
     }
 
     [Fact]
