@@ -74,7 +74,7 @@ namespace UnityEngine
                     || !Slab(ray.origin.z, ray.direction.z, c.z, Math.Abs(half.z), ref near, ref far))
                     continue;
                 best = near;
-                hitInfo = new RaycastHit { collider = box, point = ray.origin + ray.direction * near, distance = near };
+                hitInfo = new RaycastHit { collider = box, point = ray.origin + ray.direction * near };
             }
             return hitInfo.collider != null;
         }
