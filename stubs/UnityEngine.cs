@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        public static implicit operator bool(Object o) => !(o == null);
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = (object)a == null || a.destroyed, bNull = (object)b == null || b.destroyed;
@@ -24,7 +23,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name;
 
         /// <summary>Clones a GameObject with its children and components; the clone's references to
         /// parts of the original point at the clone's copies, and the clone joins the scene.</summary>
@@ -146,12 +144,9 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
-        public override string name { get => owner.name; set => owner.name = value; }
-        public string tag { get => owner.tag; set => owner.tag = value; }
+        public override string name => owner.name;
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-        public bool CompareTag(string tag) => owner.CompareTag(tag);
         public void SendMessage(string methodName) => owner.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
 
@@ -173,7 +168,7 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value; }
         public Vector3 localScale { get => localScl; set => localScl = value; }
-        public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles => localRot.eulerAngles;
 
         public Vector3 lossyScale => parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
 
@@ -688,13 +683,6 @@ namespace UnityEngine
                 var copy = (Array)array.Clone();
                 for (int i = 0; i < copy.Length; i++)
                     copy.SetValue(Repointed(copy.GetValue(i), map), i);
-                return copy;
-            }
-            if (value is IList list && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
-            {
-                var copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (object item in list)
-                    copy.Add(Repointed(item, map));
                 return copy;
             }
             return value;
