@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Escape }
+    public enum KeyCode { Escape }
 
     public struct Touch
     {
@@ -30,10 +30,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => Engine.keysDown.Contains(key);
     }
 
-    public class Collider : Component
-    {
-        public bool enabled = true;
-    }
+    public class Collider : Component { }
 
     public class BoxCollider : Collider
     {
@@ -64,8 +61,6 @@ namespace UnityEngine
             float best = maxDistance;
             foreach (BoxCollider box in Engine.sceneObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<BoxCollider>()))
             {
-                if (!box.enabled)
-                    continue;
                 Vector3 scale = box.transform.lossyScale, c = box.transform.position + box.transform.rotation * Vector3.Scale(scale, box.center);
                 Vector3 half = Vector3.Scale(scale, box.size) * 0.5f;
                 float near = 0, far = best;
@@ -118,15 +113,11 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public Transform[] collisionPlanes = new Transform[6];
-
-        public CollisionModule collision => new CollisionModule(this);
+        public CollisionModule collision => new CollisionModule();
 
         public struct CollisionModule
         {
-            readonly ParticleSystem system;
-            internal CollisionModule(ParticleSystem system) { this.system = system; }
-            public void SetPlane(int index, Transform transform) => system.collisionPlanes[index] = transform;
+            public void SetPlane(int index, Transform transform) { }
         }
     }
 
@@ -135,16 +126,13 @@ namespace UnityEngine
         public Texture mainTexture;
     }
 
-    public class Texture : Object
-    {
-        public int width, height;
-    }
+    public class Texture : Object { }
 
     public enum TextureFormat { RGB24 }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply(bool updateMipmaps) { }
     }
@@ -152,7 +140,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public RenderTexture(int width, int height, int depth) { }
     }
 
     public static class Screen
@@ -161,7 +149,7 @@ namespace UnityEngine
         public static int height => 720;
     }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public enum FogMode { Linear = 1, ExponentialSquared = 3 }
 
     public static class RenderSettings
     {
@@ -178,7 +166,7 @@ namespace UnityEngine
         public static Object Load(string path) => Engine.ResourceLoader?.Invoke(path);
     }
 
-    public enum SystemLanguage { English, French, German, Portuguese, Russian, Spanish, Unknown }
+    public enum SystemLanguage { French, Portuguese, Russian, Spanish, Unknown }
 
     public static class Application
     {
@@ -194,9 +182,7 @@ namespace UnityEngine
                     lang = CultureInfo.CurrentUICulture.Name;
                 switch (lang.Length >= 2 ? lang.Substring(0, 2).ToLowerInvariant() : "")
                 {
-                    case "en": return SystemLanguage.English;
                     case "fr": return SystemLanguage.French;
-                    case "de": return SystemLanguage.German;
                     case "pt": return SystemLanguage.Portuguese;
                     case "ru": return SystemLanguage.Russian;
                     case "es": return SystemLanguage.Spanish;
@@ -266,7 +252,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
         public static void SetFloat(string key, float value) => Values[key] = value.ToString("R", CultureInfo.InvariantCulture);
         public static void SetString(string key, string value) => Values[key] = value;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteAll() => Values.Clear();
         public static void Save() => File.WriteAllLines(FileName, Values.Select(p => p.Key + "=" + p.Value));
     }
