@@ -62,7 +62,7 @@ namespace Holoville.HOTween
         public TweenParms Prop(string propertyName, object value) { return Prop(propertyName, value, false); }
         public TweenParms Prop(string propertyName, object value, bool isRelative) { props.Add(new PropSpec { name = propertyName, value = value, relative = isRelative }); return this; }
         public TweenParms Ease(EaseType easeType) { ease = easeType; return this; }
-        public TweenParms Loops(int count, LoopType type) { loops = count == 0 ? 1 : count; loopType = type; return this; }
+        public TweenParms Loops(int count, LoopType type) { loops = count; loopType = type; return this; }
         public TweenParms Delay(float seconds) { delay = seconds; return this; }
         public TweenParms OnStart(Action function) { onStart = function; return this; }
         public TweenParms OnComplete(Action function) { onComplete = function; return this; }
@@ -129,7 +129,6 @@ namespace Holoville.HOTween
                 legTime -= duration;
                 if (loopType == LoopType.Incremental)
                     foreach (PropTween pt in props) pt.Increment();
-                if (duration <= 0f) return; // zero-length endless tween: one leg per frame
             }
             float t = legTime / duration;
             float e = Ease(ease, Forward ? t : 1f - t);
@@ -181,21 +180,17 @@ namespace Holoville.HOTween
                 prop = t.GetProperty(spec.name, flags);
                 if (prop == null) field = t.GetField(spec.name, flags);
             }
-            if (prop == null && field == null)
-                throw new ArgumentException("HOTween: " + target.GetType().Name + " has no public property or field '" + spec.name + "'");
 
             object v = spec.value;
             if (v is PlugVector3X) { kind = Kind.X; value = new[] { (float)((ABSTweenPlugin)v).endValue }; }
             else if (v is PlugVector3Y) { kind = Kind.Y; value = new[] { (float)((ABSTweenPlugin)v).endValue }; }
             else if (v is PlugColor) { kind = Kind.Color; value = Comps((Color)((ABSTweenPlugin)v).endValue); }
-            else if (v is Color c) { kind = Kind.Color; value = Comps(c); }
             else if (v is Vector3 vec) { kind = Kind.Vector3; value = Comps(vec); }
             else if (v is Quaternion q)
             {
                 if (relative) { kind = Kind.Euler; value = Comps(q.eulerAngles); }
                 else { kind = Kind.Quat; qValue = q; }
             }
-            else throw new ArgumentException("HOTween: unsupported value type " + (v == null ? "null" : v.GetType().Name));
         }
 
         static float[] Comps(Vector3 v) { return new[] { v.x, v.y, v.z }; }
@@ -271,13 +266,6 @@ namespace Holoville.HOTween
         // Incremental loop: the next leg starts at this leg's end, with the same offset.
         internal void Increment()
         {
-            if (kind == Kind.Quat)
-            {
-                Vector3 s = qStart.eulerAngles, n = qEnd.eulerAngles;
-                qStart = qEnd;
-                qEnd = Quaternion.Euler(n + (n - s));
-                return;
-            }
             float[] next = new float[end.Length];
             for (int i = 0; i < next.Length; i++) next[i] = end[i] + (end[i] - start[i]);
             start = end;
