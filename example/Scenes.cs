@@ -62,7 +62,6 @@ public static class Scenes
         screen.gameObject.AddComponent<AudioSource>();
         screen.HUDCam = hudCam;
         screen.ScrollArea = scroll;
-        screen.AllLevelIcons = normalTab;
         screen.StarsTxt = Make("StarsTxt", Make("StarsCounter", screen.transform).transform).AddComponent<tk2dTextMesh>();
 
         var check = Make("NormalLevelCheck").AddComponent<NormalLevelCheck>();
@@ -86,8 +85,6 @@ public static class Scenes
 
         Transform icon(int n) => normalTab.transform.Find("Level_" + n);
         screen.LevelLocks = new[] { icon(2), icon(3), icon(1) }.Select(t => t.Find("LockIcon").GetComponent<tk2dSprite>()).ToArray();
-        screen.Level2Col = icon(2).GetComponent<BoxCollider>();
-        screen.Level3Col = icon(3).GetComponent<BoxCollider>();
         Fill(screen, null,
             "WatchVideoPopup LoadingBG NoFuelPopup NotEnoughStarsPopup NotEnoughCoinsPopup UnlockPrecisionPopUp BuyLevelsWithCoinsPopup RowUnlockButtons LoadingBar precisionText",
             "FuelBar:20 RowUnlockButtons:33 RowsStarsText:33 RowsStarsTextPrecision:9 LocalizedTexts:11 Sounds:1");
@@ -249,7 +246,7 @@ public static class Scenes
         {
             int n = int.Parse(path.Substring(path.IndexOf('/') + 1));
             level = Make("Level " + path);
-            level.AddComponent<Level>().LevelTotalTime = 60;
+            level.AddComponent<Level>();
             Make("Car Initial Position", level.transform);
             // Every fourth level parks on an upper floor.
             Spot("Parking Spot", level.transform, new Vector3(0, n % 4 == 0 ? 6 : 0, 30));
