@@ -132,16 +132,14 @@ public static class Host
             property.SetValue(target, Value(property.PropertyType, value));
     }
 
-    /// <summary>Turns a typed word into the member's or parameter's type: a number, bool, text or enum, or
-    /// the named object or its component.</summary>
+    /// <summary>Turns a typed word into the member's or parameter's type: a number, bool or text, or the
+    /// named object or its component.</summary>
     static object Value(Type type, string word)
     {
         if (type == typeof(GameObject))
             return Find(word);
         if (typeof(Component).IsAssignableFrom(type))
             return typeof(GameObject).GetMethod("GetComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(Find(word), null);
-        if (type.IsEnum)
-            return Enum.Parse(type, word);
         if (type == typeof(string) || type == typeof(object))
             return word;
         return Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
