@@ -40,7 +40,7 @@ public class DrivingTests : GameTest
     }
 
     static void Near(Vector3 expected, Vector3 actual) =>
-        Assert.True(Vector3.Distance(expected, actual) < 0.01f, actual.ToString());
+        Assert.True(Vector3.Distance(expected, actual) < 0.01f);
 
     [Fact]
     public void FollowCameraSitsBehindAndTheButtonCyclesFourSavedViews()
