@@ -55,6 +55,8 @@ public class SteeringWheel : MonoBehaviour {
 							if(Mathf.Abs(angle - previousAngle) > 300){
 								if((angle - previousAngle) < 0){
 									angleSum += ((360) + (angle - previousAngle));
+								}else{
+									angleSum += ((angle - previousAngle) - 360);
 								}
 							}else{
 								angleSum += (angle-previousAngle);
@@ -100,6 +102,8 @@ public class SteeringWheel : MonoBehaviour {
 				if(Mathf.Abs(angle - previousAngle) > 300){
 					if((angle - previousAngle) < 0){
 						angleSum += ((360) + (angle - previousAngle));
+					}else{
+						angleSum += ((angle - previousAngle) - 360);
 					}
 				}else{
 					angleSum += (angle-previousAngle);

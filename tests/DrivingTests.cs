@@ -341,5 +341,8 @@ public class DrivingTests : GameTest
         Assert.Equal(0, SteeringWheel.SteeringRotation);
         Steer(Enumerable.Range(1, 11).Select(i => 360 - 30 * i).ToArray());
         Assert.Equal(-1, SteeringWheel.SteeringRotation);
+        Do("release", "wait 0.5");
+        Steer(30, 0, -30);
+        Assert.Equal(-60f / 270, SteeringWheel.SteeringRotation, 2);
     }
 }
