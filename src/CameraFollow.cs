@@ -67,6 +67,7 @@ public class CameraFollow : MonoBehaviour
     private float hghtdamp;
     private float rotdamp;
     private float dsthgtratio;
+    private bool fllwvel;
 
     public BoxCollider ParkColl1;
     public BoxCollider ParkColl2;
@@ -75,6 +76,7 @@ public class CameraFollow : MonoBehaviour
     bool IsUnderBridge;
     bool IsSwipingWhileCam4;
     bool CamUnderParking;
+    bool CamRising;
     bool CrossedHighScore;
     bool IsOnHighSpeed;
     bool IsTutorialCamChanged;
@@ -338,17 +340,23 @@ public class CameraFollow : MonoBehaviour
         {
             CamUnderParking = true;
             // The current view settings are saved here and restored when leaving the parking area.
-            dist = distance;
-            hght = height;
-            hghtdamp = heightDamping;
-            rotdamp = rotationDamping;
+            // A re-entry while the camera still rises keeps the settings saved on the first entry.
+            if (!CamRising)
+            {
+                dist = distance;
+                hght = height;
+                hghtdamp = heightDamping;
+                rotdamp = rotationDamping;
+                fllwvel = followVelocity;
 
-            tmpCenterPos = target.transform.localPosition;
+                tmpCenterPos = target.transform.localPosition;
+
+                dsthgtratio = viewHeightRatio;
+            }
+            CamRising = false;
 
             heightDamping = 15.0f;
             rotationDamping = 15.0f;
-
-            dsthgtratio = viewHeightRatio;
 
             // The parking colliders grow while the camera is lowered and shrink back on exit.
             ParkColl1.size = new Vector3(35f, 21f, 45f);
@@ -431,6 +439,7 @@ public class CameraFollow : MonoBehaviour
         else if (CamUnderParking)
         {
             CamUnderParking = false;
+            CamRising = true;
 
             // The saved pivot is restored before climbing, so the rise happens around the normal
             // center.
@@ -438,8 +447,9 @@ public class CameraFollow : MonoBehaviour
 
             while (distance < dist || height < hght)
             {
+                // A re-entry lowers the camera again from here.
                 if (CamUnderParking)
-                    break;
+                    yield break;
 
                 distance += distance < dist ? 0.05f : 0;
                 height += height < hght ? 0.05f : 0;
@@ -459,7 +469,9 @@ public class CameraFollow : MonoBehaviour
             height = hght;
             heightDamping = hghtdamp;
             rotationDamping = rotdamp;
+            followVelocity = fllwvel;
             CamUnderParking = false;
+            CamRising = false;
         }
     }
 
