@@ -22,6 +22,7 @@ public class ScreenshotCamera : MonoBehaviour
         // ReadPixels must run after rendering has finished for the frame, so wait for end of frame
         // after the short delay.
         yield return new WaitForEndOfFrame();
+        Destroy(ScreenshotImage);
         ScreenshotImage = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 24);
         SSCamera.targetTexture = rt;
@@ -34,6 +35,7 @@ public class ScreenshotCamera : MonoBehaviour
 
         RenderTexture.active = null;
         SSCamera.targetTexture = null;
+        Destroy(rt);
 
         // Deactivating stops this coroutine only at its next yield, so the message below is still
         // sent. Enabling the object again takes a new screenshot.
