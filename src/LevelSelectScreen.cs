@@ -496,6 +496,7 @@ public class LevelSelectScreen : MonoBehaviour
         GameConstants.CurrentFuelLevel += 2;
         if (GameConstants.CurrentFuelLevel > 20)
             GameConstants.CurrentFuelLevel = 20;
+        UpdateFuelMeter();
     }//end of AfterShowVideoAd()
 
     /// <summary>
