@@ -1012,7 +1012,7 @@ public class CameraTouchOrbit : MonoBehaviour {
 			RenderSettings.ambientSkyColor = new Color32 (255 , 255, 255, 255);
 			RenderSettings.ambientIntensity = 1;
 			RenderSettings.fog = true;
-			RenderSettings.fogColor = (Color32)(new Color (160, 243, 255));
+			RenderSettings.fogColor = new Color32 (160, 243, 255, 255);
 			RenderSettings.fogMode = FogMode.Linear;
 			RenderSettings.fogStartDistance = 0;
 			RenderSettings.fogEndDistance = 150;
@@ -1110,13 +1110,13 @@ public class CameraTouchOrbit : MonoBehaviour {
 			
 			SeasonName.text = LanguageManager.Instance.GetTextValue("Mode") + " " + LanguageManager.Instance.GetTextValue("Rain");
 			SeasonRewardText.text = string.Format(LanguageManager.Instance.GetTextValue("SeasonInfo"), "^GFFCD31FFFF6900FF100^ ");
+			Camera.main.backgroundColor = new Color32 (147, 154, 176, 255);
 			if (GameConstants.GameTotalStars < 12){
 				SeasonLockInfo.text = string.Format(LanguageManager.Instance.GetTextValue("SeasonLock"), "^GFFCD31FFFF6900FF12^ ");
 				BottomStripButtons[5].GetComponent<tk2dSprite>().color = new Color32 (170, 170, 170, 255);
 			}
 			else{
 				SeasonLockInfo.text = " ";
-				Camera.main.backgroundColor = new Color32 (147, 154, 176, 255);
 				BottomStripButtons[5].GetComponent<tk2dSprite>().color = new Color32(255, 255, 255, 255);
 			}
 			
