@@ -193,11 +193,11 @@ public class CameraTouchOrbit : MonoBehaviour {
 			// Each season effect is spawned 15 units above the start point and hidden.
 			// ChangeSeason and StartLevel need at least two entries.
 			for (int i = 0; i < SeasonsPrefab.Length; i++){
-				GameObject Temp = (GameObject)Instantiate (SeasonsPrefab[i]);
-				Temp.transform.position = CarInitalPosition.position + new Vector3 (0, 15, 0);
+				GameObject Season = (GameObject)Instantiate (SeasonsPrefab[i]);
+				Season.transform.position = CarInitalPosition.position + new Vector3 (0, 15, 0);
 				
-				LoadedSeasons.Add(Temp);
-				Temp.SetActive(false);	
+				LoadedSeasons.Add(Season);
+				Season.SetActive(false);	
 			}
 			
 			// Night mode
@@ -441,30 +441,30 @@ public class CameraTouchOrbit : MonoBehaviour {
 			
 			// Intro
 			
-			var sideButtonColor = BottomStripButtons[0].name.Substring(0, 2);
+			var sideButtonDirection = BottomStripButtons[0].name.Substring(0, 2);
 			// The first two letters of a button name set its slide direction. "RT" moves -1 on x
 			// here, and StartLevel moves it +1 on the way out.
 			HOTween.To (BottomStripButtons[0].transform, 0.2f, new TweenParms().Prop("localPosition", new Vector3 (
-						(sideButtonColor == "RT") ? -1 : ((sideButtonColor == "LT") ? 1 : 0) , 
-						(sideButtonColor == "UP") ? -1 : ((sideButtonColor == "DN") ? 1 : 0), 
+						(sideButtonDirection == "RT") ? -1 : ((sideButtonDirection == "LT") ? 1 : 0) , 
+						(sideButtonDirection == "UP") ? -1 : ((sideButtonDirection == "DN") ? 1 : 0), 
 						0), true).Ease(EaseType.Linear));
 			
-			sideButtonColor = BottomStripButtons[1].name.Substring(0, 2);
+			sideButtonDirection = BottomStripButtons[1].name.Substring(0, 2);
 			HOTween.To (BottomStripButtons[1].transform, 0.2f, new TweenParms().Prop("localPosition", new Vector3 (
-						(sideButtonColor == "RT") ? -1 : ((sideButtonColor == "LT") ? 1 : 0) , 
-						(sideButtonColor == "UP") ? -1 : ((sideButtonColor == "DN") ? 1 : 0), 
+						(sideButtonDirection == "RT") ? -1 : ((sideButtonDirection == "LT") ? 1 : 0) , 
+						(sideButtonDirection == "UP") ? -1 : ((sideButtonDirection == "DN") ? 1 : 0), 
 						0), true).Ease(EaseType.Linear));
 			
-			sideButtonColor = BottomStripButtons[2].name.Substring(0, 2);
+			sideButtonDirection = BottomStripButtons[2].name.Substring(0, 2);
 			HOTween.To (BottomStripButtons[2].transform, 0.2f, new TweenParms().Prop("localPosition", new Vector3 (
-						(sideButtonColor == "RT") ? -1 : ((sideButtonColor == "LT") ? 1 : 0) , 
-						(sideButtonColor == "UP") ? -1 : ((sideButtonColor == "DN") ? 1 : 0), 
+						(sideButtonDirection == "RT") ? -1 : ((sideButtonDirection == "LT") ? 1 : 0) , 
+						(sideButtonDirection == "UP") ? -1 : ((sideButtonDirection == "DN") ? 1 : 0), 
 						0), true).Ease(EaseType.Linear));
 			
-			sideButtonColor = BottomStripButtons[4].name.Substring(0, 2);
+			sideButtonDirection = BottomStripButtons[4].name.Substring(0, 2);
 			HOTween.To (BottomStripButtons[4].transform, 0.2f, new TweenParms().Prop("localPosition", new Vector3 (
-						(sideButtonColor == "RT") ? -1 : ((sideButtonColor == "LT") ? 1 : 0) , 
-						(sideButtonColor == "UP") ? -1 : ((sideButtonColor == "DN") ? 1 : 0), 
+						(sideButtonDirection == "RT") ? -1 : ((sideButtonDirection == "LT") ? 1 : 0) , 
+						(sideButtonDirection == "UP") ? -1 : ((sideButtonDirection == "DN") ? 1 : 0), 
 						0), true).Ease(EaseType.Linear));
 
 			// "NoSide" matches neither branch. It only refreshes the name, speed, price, arrows
@@ -870,10 +870,10 @@ public class CameraTouchOrbit : MonoBehaviour {
 		for (int i = 0; i < 6; i ++){
 			
 			// Slides the first six buttons out, the opposite way to the intro.
-			var sideButtonColor = BottomStripButtons[i].name.Substring(0, 2);
+			var sideButtonDirection = BottomStripButtons[i].name.Substring(0, 2);
 			HOTween.To (BottomStripButtons[i].transform, 1f, new TweenParms().Prop("localPosition", new Vector3 (
-				(sideButtonColor == "RT") ? 1 : ((sideButtonColor == "LT") ? -1 : 0) , 
-				(sideButtonColor == "UP") ? 1 : ((sideButtonColor == "DN") ? -1 : 0), 
+				(sideButtonDirection == "RT") ? 1 : ((sideButtonDirection == "LT") ? -1 : 0) , 
+				(sideButtonDirection == "UP") ? 1 : ((sideButtonDirection == "DN") ? -1 : 0), 
 				0), true).Ease(EaseType.Linear));
 		}
 		
