@@ -709,17 +709,17 @@ public class CameraFollow : MonoBehaviour
 
     void ShowScreenshotAnim()
     {
-        Transform tmpT = target.parent.Find("Screenshot Point");
+        Transform screenshotPoint = target.parent.Find("Screenshot Point");
 
         if (LevelSelectScreen.LevelMode == "Ambulances")
             target.root.Find("AmbLights").gameObject.SendMessage("StopAmbulance");
 
         // Picks one of 18 headings, 0 to 340 in 20° steps.
-        tmpT.rotation = Quaternion.Euler(0, Random.Range(0, 18) * 20, 0);
+        screenshotPoint.rotation = Quaternion.Euler(0, Random.Range(0, 18) * 20, 0);
 
         // Reparenting makes the local position and rotation below relative to the screenshot
         // point.
-        transform.parent = tmpT;
+        transform.parent = screenshotPoint;
 
         ScreenshotTexts[0].text = LevelSelectScreen.LevelNumber.ToString();
         ScreenshotTexts[1].text = ScoreForScreenshot.ToString();
@@ -730,10 +730,10 @@ public class CameraFollow : MonoBehaviour
 
         HOTween.To(transform, .3f, new TweenParms().Prop("localPosition", new Vector3(0, 1.65f, -5f)).Ease(EaseType.EaseOutQuint));
 
-        int tmpV = Random.Range(1, 4);
+        int roll = Random.Range(1, 4);
         // Values 1, 2 and 3 give a -7°, 7° or 0° roll. This From tween then settles on the
         // rotation set above.
-        HOTween.From(transform, .3f, new TweenParms().Prop("localRotation", Quaternion.Euler(0f, 1.65f, tmpV == 2 ? 7 : tmpV == 1 ? -7 : 0)).Ease(EaseType.EaseOutQuint));
+        HOTween.From(transform, .3f, new TweenParms().Prop("localRotation", Quaternion.Euler(0f, 1.65f, roll == 2 ? 7 : roll == 1 ? -7 : 0)).Ease(EaseType.EaseOutQuint));
     }
 
     void ScreenshotReady(Texture2D SSTxtr)
