@@ -245,7 +245,7 @@ public class LevelSelectScreen : MonoBehaviour
                 UpdateFuelMeter();
             }
 
-            FuelTimer.text = string.Format("{0:0}:{1:00} min", 0 + Mathf.Floor((GameConstants.TimeTillNextFuelFill + 300) / 60), (GameConstants.TimeTillNextFuelFill + 300) % 60);
+            FuelTimer.text = string.Format("{0:0}:{1:00} min", Mathf.Floor((GameConstants.TimeTillNextFuelFill + 300) / 60), (GameConstants.TimeTillNextFuelFill + 300) % 60);
         }
         else
         {
@@ -258,7 +258,7 @@ public class LevelSelectScreen : MonoBehaviour
         // to 4.
         for (int i = 0; i < 20; i++)
         {
-            FuelBar[i].SetActive((i < GameConstants.CurrentFuelLevel) ? true : false);
+            FuelBar[i].SetActive(i < GameConstants.CurrentFuelLevel);
         }
     }
     void OnEnable()
@@ -356,8 +356,8 @@ public class LevelSelectScreen : MonoBehaviour
         // set.
         if (GameConstants.IsLevelUnlockPurchased)
         {
-            LevelLocks[0].gameObject.gameObject.SetActive(false);
-            LevelLocks[1].gameObject.gameObject.SetActive(false);
+            LevelLocks[0].gameObject.SetActive(false);
+            LevelLocks[1].gameObject.SetActive(false);
         }
 
     }//end of Update()
@@ -583,7 +583,7 @@ public class LevelSelectScreen : MonoBehaviour
     /// Maps 0..1 load progress to percent and bar width, e.g. 0.5 gives 50 % and a 200-wide bar.
     /// async must be set first.
     /// </summary>
-    void CalcualteProgress()
+    void CalculateProgress()
     {
         int progress = Mathf.FloorToInt(async.progress * 100);
 
